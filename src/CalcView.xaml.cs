@@ -115,7 +115,7 @@ namespace Limit
             UpdateCurrentExpr(e.Item as ExprCalc);
         }
 
-        void ViewCell_Tapped(object sender, ItemTappedEventArgs e)
+        void ViewCell_Tapped(object sender, EventArgs e)
         {
             var viewCell = sender as ViewCell;
             viewCell.View.Focus();

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Android.Text;
-using Org.Mariuszgromada.Math.mxparser;
 using Xamarin.Forms;
 
 namespace Limit {

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Limit
+{
+	public class App : Application
+	{
+		public App()
+		{
+			MainPage = new CalcView();
+		}
+	}
+}
