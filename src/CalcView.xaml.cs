@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -74,9 +75,9 @@ namespace Limit
 
         void SendButton_Clicked(object sender, EventArgs e)
         {
-            // Entering the newest entry stores its result as the answer variable, so later
-            // expressions can reuse the last answer.
-            if(CurrentExpr == LastExpr)
+            // Entering the newest entry, when it is not empty, stores its result as the answer
+            // variable, so later expressions can reuse the last answer.
+            if(CurrentExpr == LastExpr && LastExpr.Expr != "")
             {
                 Core.NewVarDefinied(Constants.char_ans.ToString(), LastExpr.Result);
             }
@@ -102,13 +103,41 @@ namespace Limit
             CurrentExpr.CreateDefinitionVar();
         }
 
+        void MenuItemCopyExpr_Clicked(object sender, EventArgs e)
+        {
+            var mi = ((MenuItem)sender);
+            Clipboard.SetTextAsync((mi.CommandParameter as ExprCalc).Expr);
+        }
+
+        void MenuItemCopyResult_Clicked(object sender, EventArgs e)
+        {
+            var mi = ((MenuItem)sender);
+            Clipboard.SetTextAsync((mi.CommandParameter as ExprCalc).Result);
+        }
+
+        /// <summary>
+        /// When the deleted row is the one being edited, the keys go on with the newest row left,
+        /// or with a new empty row when none is left.
+        /// </summary>
+        void MenuItemDelete_Clicked(object sender, EventArgs e)
+        {
+            var mi = ((MenuItem)sender);
+            var del = mi.CommandParameter as ExprCalc;
+            ExprList.Remove(del);
+            if (del == CurrentExpr)
+            {
+                if (LastExpr == null) AppendOC();
+                else UpdateCurrentExpr(LastExpr);
+            }
+        }
+
         /// <summary>
         /// Tapping another row drops the current entry if it is empty, then makes the tapped row
         /// current.
         /// </summary>
         void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            if (CurrentExpr.Expr == "")
+            if (CurrentExpr.Expr == "" && CurrentExpr != e.Item)
             {
                 ExprList.Remove(CurrentExpr);
             }
@@ -382,12 +411,12 @@ namespace Limit
 
         public async Task AnimationCursorAsync()
         {
-            // 10000 cycles of 2 × 500 ms blink for about 10000 s, roughly 2.8 hours, unless
-            // cancelled.
+            // 10000 cycles of 2 × 500 ms blink for about 10000 s, roughly 2.8 hours, while the
+            // row stays the current one.
             uint it = 10000;
             uint halfblink = 500;
 
-            for (int i = 0; i < it; i++)
+            for (int i = 0; i < it && IsCurrentExpr; i++)
             {
                 await CursorBoxView.FadeTo(0, halfblink);
                 await CursorBoxView.FadeTo(1, halfblink);

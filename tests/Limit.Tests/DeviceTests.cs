@@ -80,6 +80,34 @@ namespace Limit.Tests
 		}
 
 		[Fact]
+		public void DeleteRemovesTheRowAndTheKeysGoOn()
+		{
+			Assert.StartsWith("0:\n3|\n3\n1:\n|\n\nkeys:", Run("tap 1 2 ↲ 3 ↲", "hold 0 Delete"));
+			Assert.StartsWith("0:\n37|\n37\nkeys:", Run("hold 1 Delete", "tap 7"));
+			Assert.StartsWith("0:\n5|\n5\nkeys:", Run("hold 0 Delete", "tap 5"));
+		}
+
+		[Fact]
+		public void CopyActionsReachTheClipboard()
+		{
+			// Off a device, Xamarin.Essentials' clipboard throws; on one it copies.
+			Assert.StartsWith("app error: NotImplementedInReferenceAssemblyException", Run("tap 1 2", "hold 0 Copy expr"));
+			Assert.StartsWith("app error: NotImplementedInReferenceAssemblyException", Run("hold 0 Copy result"));
+		}
+
+		[Fact]
+		public void TappingTheEmptyCurrentRowKeepsIt()
+		{
+			Assert.StartsWith("0:\n12|\n12\n1:\n4|\n4\nkeys:", Run("tap 1 2 ↲", "row 1", "tap 4"));
+		}
+
+		[Fact]
+		public void EnterTwiceKeepsTheAnswer()
+		{
+			Assert.Contains("1:\nAns+1|\n13\n", Run("tap 1 2 ↲ ↲ Ans + 1"));
+		}
+
+		[Fact]
 		public void BlockDisplayBuildsBlocksFromTheBraces()
 		{
 			var display = new BlockDisplay(new List<string> { "2+{FRA,1,{SQR,3}}|" }, new BoxView());
