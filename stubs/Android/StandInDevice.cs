@@ -68,12 +68,14 @@ namespace Android
 						}
 						break;
 					case "row":
-						List.NotifyRowTapped(int.Parse(words[1]), Row(int.Parse(words[1])));
+						int row = int.Parse(words[1]);
+						List.NotifyRowTapped(row, Row(row));
 						break;
 					case "hold":
 						string action = string.Join(" ", words.Skip(2));
-						MenuItem item = Row(int.Parse(words[1])).ContextActions.FirstOrDefault(m => m.Text == action);
-						((IMenuItemController)(item ?? throw new NotOnScreen(action + " on row " + words[1]))).Activate();
+						MenuItem item = Row(int.Parse(words[1])).ContextActions.FirstOrDefault(m => m.Text == action)
+							?? throw new NotOnScreen(action + " on row " + words[1]);
+						((IMenuItemController)item).Activate();
 						break;
 					case "type":
 						Entry(int.Parse(words[1])).Text = string.Join(" ", words.Skip(2));
