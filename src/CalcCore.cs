@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using org.mariuszgromada.math.mxparser;
 using Xamarin.Forms;
@@ -64,7 +65,7 @@ namespace Limit
 				return "";
 			}
 			else
-				return res.ToString();
+				return res.ToString(CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -301,12 +302,13 @@ namespace Limit
 
 		/// <summary>
 		/// Finds an upper-case name or the answer symbol, with an optional operator on either side,
-		/// and swaps it for its value in parentheses.
+		/// and swaps it for its value in parentheses. The E of a number such as 1E+20 is no name.
 		/// </summary>
 		public string ReplaceVars(string expr)
 		{
-			Regex r = new Regex(@"[\(\)+\-*\/,]?[A-Z]+[\(\)+\-*\/,]?|ₔ");
+			Regex r = new Regex(@"[\(\)+\-*\/,]?(?!(?<=[0-9.])E[+\-]?[0-9])[A-Z]+[\(\)+\-*\/,]?|ₔ");
 			Match m = r.Match(expr);
+			int substitutions = 0;
 
 			while (m.Value != "")
 			{
@@ -326,7 +328,7 @@ namespace Limit
 
 				int vl = v.Length;
 
-				if (Variables.ContainsKey(v))
+				if (Variables.ContainsKey(v) && substitutions++ < 1000)
 				{
 					string val = "(" + Variables[v] + ")";
 					expr = expr.Remove(m.Index + offset, vl);
@@ -334,7 +336,8 @@ namespace Limit
 				}
 				else
 				{
-					// An unknown name empties the whole expression.
+					// An unknown name, or a name whose definition refers back to itself and so never
+					// stops expanding, empties the whole expression.
 					expr = "";
 					break;
 				}

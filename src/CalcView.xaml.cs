@@ -197,9 +197,9 @@ namespace Limit
             // DefinitionVarEntry_Completed.
             if (newName != "")
             {
-                // The parsed form of the current expression is what gets stored under the name,
+                // The parsed form of the row whose name entry this is gets stored under the name,
                 // not the displayed result.
-                string parsedCmd = CurrentExpr.ParsedExpr;
+                string parsedCmd = ExprList.First(x => x.NameDefinedVar == entry).ParsedExpr;
                 Core.NewVarDefinied(newName, parsedCmd);
             }
         }
@@ -409,14 +409,18 @@ namespace Limit
             }
         }
 
+        // Counts the stops, so a blink loop ends at the first stop after it started.
+        int blinkStops;
+
         public async Task AnimationCursorAsync()
         {
-            // 10000 cycles of 2 × 500 ms blink for about 10000 s, roughly 2.8 hours, while the
-            // row stays the current one.
+            // 10000 cycles of 2 × 500 ms blink for about 10000 s, roughly 2.8 hours, until the
+            // cursor is stopped.
             uint it = 10000;
             uint halfblink = 500;
+            int stops = blinkStops;
 
-            for (int i = 0; i < it && IsCurrentExpr; i++)
+            for (int i = 0; i < it && stops == blinkStops; i++)
             {
                 await CursorBoxView.FadeTo(0, halfblink);
                 await CursorBoxView.FadeTo(1, halfblink);
@@ -425,7 +429,9 @@ namespace Limit
 
         public async Task StopAnimationCursorAsynch()
         {
-            // Cancelling stops the fade loop, and the short fade leaves the cursor hidden.
+            // Counting the stop ends the fade loop, cancelling ends its running fade, and the
+            // short fade leaves the cursor hidden.
+            blinkStops++;
             CursorBoxView.CancelAnimations();
             await CursorBoxView.FadeTo(0, 10);
         }

@@ -127,9 +127,10 @@ namespace Limit
                 i++;
             }
             // Rewriting "-" as "+-" keeps the minus sign on its term after splitting on "+". A
-            // leading minus yields an empty first term: "-a" gives "" and "-a". An unclosed group
-            // is never replaced, so its inner operators still split.
-            strcp = strcp.Replace("-", "+-");
+            // leading minus yields an empty first term: "-a" gives "" and "-a". A minus right after
+            // ×, ÷, *, / or ^ signs a factor and stays in its term: "2×-3" stays one term. An
+            // unclosed group is never replaced, so its inner operators still split.
+            strcp = Regex.Replace(strcp, "(?<![×÷*/^])-", "+-");
 
             List<string> listwithSingleOpeartor = new List<string>();
             var a = strcp.Split("+");

@@ -1,13 +1,16 @@
 // Stand-in for the mXparser library, which NuGet does not serve here. It reads only what
-// CalcCore hands it: numbers, + - * / ^ = and !, parentheses, the functions that ParseFx writes
-// and the constants pi and e. Text it cannot read gives NaN, and nothing here throws.
+// CalcCore hands it: numbers (1E+20 too), + - * / ^ = and !, parentheses, the functions that
+// ParseFx writes and the constants pi and e. Text it cannot read gives NaN, and nothing here throws.
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace org.mariuszgromada.math.mxparser
 {
 	public class Expression
 	{
+		static readonly Regex Exponent = new Regex(@"\G[eE][+-]?[0-9]+");
+
 		readonly string text;
 		int pos;
 
@@ -126,7 +129,8 @@ namespace org.mariuszgromada.math.mxparser
 			{
 				while (pos < text.Length && (char.IsDigit(text[pos]) || text[pos] == '.'))
 					pos++;
-				if (!double.TryParse(text.Substring(start, pos - start), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double number))
+				pos += Exponent.Match(text, pos).Length;
+				if (!double.TryParse(text.Substring(start, pos - start), NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out double number))
 					throw new FormatException("bad number");
 				return number;
 			}

@@ -30,6 +30,9 @@ namespace Limit.Tests
 			core.NewVarDefinied("ₔ", "12");
 			Assert.Equal("13", core.ComputeVar("ₔ+1"));
 			Assert.Equal("", core.ComputeVar("B+1"));
+			// A name defined through itself empties the expression, as an unknown name does.
+			core.NewVarDefinied("C", "C+1");
+			Assert.Equal("", core.ComputeVar("C×2"));
 		}
 
 		[Theory]
@@ -40,6 +43,12 @@ namespace Limit.Tests
 		{
 			Assert.Equal(first, Str.FirstMathGroup(expr));
 			Assert.Equal(last, Str.LastMathGroup(expr));
+		}
+
+		[Fact]
+		public void MathGroupsSplitTermsAndKeepSignedFactors()
+		{
+			Assert.Equal(new[] { "2×-3", "(a-b)", "-c" }, Str.GetMathGroups("2×-3+(a-b)-c"));
 		}
 
 		[Fact]

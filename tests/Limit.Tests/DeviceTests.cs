@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Android;
 using Xamarin.Forms;
 using Xunit;
@@ -56,6 +57,23 @@ namespace Limit.Tests
 		{
 			Assert.StartsWith("0:\n12|\n12\n1:\nAns+1|\n13\nkeys:", Run("tap 1 2 ↲ Ans + 1"));
 			Assert.DoesNotContain("3:", Run("tap ↲ ↲"));
+			// An answer written with an exponent is read back as a number.
+			Assert.Contains("3:\nAns÷4|\n2.5E+19\n", Run("tap 1 0 ▯⬞ > 2 0 ↲ Ans ÷ 4"));
+		}
+
+		[Fact]
+		public void AnswerKeepsItsDecimalPointUnderADecimalCommaCulture()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+			try
+			{
+				Assert.StartsWith("0:\n1÷4|\n0.25\n1:\nAns×4|\n1\n", Run("tap 1 ÷ 4 ↲ Ans × 4"));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
@@ -71,6 +89,8 @@ namespace Limit.Tests
 			Assert.StartsWith("0:\n[a]{#1900FF00}<:=>12|\n12\n", Run("tap 1 2", "hold 0 :=", "type 0 a", "tap :="));
 			Assert.Contains("1:\nA|\n12\n", Run("tap ↲ QWERTY A"));
 			Assert.Contains("1:\nB|{#19FF0000}\n\n", Run("tap clr B"));
+			// The name goes to the row whose name entry it is, not to the row being edited.
+			Assert.Contains("2:\nB|\n12\n", Run("hold 0 :=", "row 1", "type 0 b", "done 0", "tap ↲ B"));
 		}
 
 		[Fact]
