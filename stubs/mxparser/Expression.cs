@@ -1,6 +1,7 @@
 // Stand-in for the mXparser library, which NuGet does not serve here. It reads only what
 // CalcCore hands it: numbers (1E+20 too), + - * / ^ = and !, parentheses, the functions that
-// ParseFx writes and the constants pi and e. Text it cannot read gives NaN, and nothing here throws.
+// ParseFx writes and the constants pi and e. Text it cannot read gives NaN, and nothing here
+// throws.
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
