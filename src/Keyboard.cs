@@ -657,31 +657,31 @@ namespace Limit {
             int move = 0;
 
             if (IsFunction(c)) {
-                string auntBeforeCursor = Typing.Text.Substring(0, Cursor);
-                string unclesAfterCursor = "";
+                string textBeforeCursor = Typing.Text.Substring(0, Cursor);
+                string textAfterCursor = "";
                 if (Cursor < ExprLen) {
-                    unclesAfterCursor = Typing.Text.Substring(Cursor);
+                    textAfterCursor = Typing.Text.Substring(Cursor);
                 }
 
                 // An empty result means nothing before the cursor forms a group, and the token is
                 // inserted empty.
-                string unclesInAunt = GroupEnd(auntBeforeCursor);
-                if (unclesInAunt != "") {
+                string groupBeforeCursor = GroupEnd(textBeforeCursor);
+                if (groupBeforeCursor != "") {
                     // The first five characters are the token header, e.g. "{FRA," from "{FRA,,}";
                     // the remainder is ",}". The group is spliced between them, giving
                     // "{FRA,12,}". Every Functions entry that passes IsFunction has at least five
                     // characters, so the Substring is in range.
-                    string mostWordsFromC = c.Substring(0, 5);
+                    string tokenHeader = c.Substring(0, 5);
                     // Replace removes every occurrence of the header, not only the first; the
                     // literal token contents contain it once.
-                    string moreWordsFromC = c.Replace(mostWordsFromC, "");
-                    string conjugateAuntAndUncle =
-                        mostWordsFromC + unclesInAunt + moreWordsFromC;
+                    string tokenRest = c.Replace(tokenHeader, "");
+                    string tokenWithGroup =
+                        tokenHeader + groupBeforeCursor + tokenRest;
                     // Cuts the absorbed group off the end of the text before the cursor so it is
                     // not duplicated.
-                    string familyButSomeRelatives = auntBeforeCursor.Remove(auntBeforeCursor.Length - unclesInAunt.Length);
-                    familyButSomeRelatives += conjugateAuntAndUncle;
-                    newText = familyButSomeRelatives + unclesAfterCursor;
+                    string textUpToToken = textBeforeCursor.Remove(textBeforeCursor.Length - groupBeforeCursor.Length);
+                    textUpToToken += tokenWithGroup;
+                    newText = textUpToToken + textAfterCursor;
                 }
 
                 // The cursor always advances by the header length, landing after "{XXX," at the
