@@ -564,9 +564,9 @@ namespace Limit {
         private void ButtonChar_Clicked(Object sender, EventArgs e) {
             Button button = sender as Button;
             ButtonCalc parent = GetParentFromButton(button);
-            String prepend = parent.ExprContent;
+            String content = parent.ExprContent;
 
-            switch (prepend) {
+            switch (content) {
                 case delStr:
                     RemoveChar();
                     break;
@@ -576,7 +576,7 @@ namespace Limit {
                 case exeStr:
                     break;
                 default:
-                    EnterChar(prepend);
+                    EnterChar(content);
                     break;
             }
         }
@@ -587,14 +587,14 @@ namespace Limit {
             // The pattern is not anchored, so it matches a header anywhere within the
             // five-character window; for exactly five characters that means the window is the
             // header itself.
-            Regex sentenceFun = new Regex("{[A-Z]{3},");
+            Regex functionHeader = new Regex("{[A-Z]{3},");
 
             if (button.Text == "<") {
                 // A function token opens with five characters, "{", three capitals and ",", so the
                 // left move jumps a whole token header when the five characters before the cursor
                 // contain one. The check needs at least five characters behind the cursor or
                 // Substring would throw.
-                if (Cursor >= 5 && sentenceFun.IsMatch(Typing.Text.Substring(Cursor - 5, 5))) {
+                if (Cursor >= 5 && functionHeader.IsMatch(Typing.Text.Substring(Cursor - 5, 5))) {
                     move = -5;
                 }
                 else {
@@ -605,7 +605,7 @@ namespace Limit {
                 // Mirror of the left move: when the next five characters hold a token header the
                 // cursor skips all five. The strict "<" means a header ending exactly at the text
                 // end is stepped over one character at a time instead.
-                if (Cursor + 5 < ExprLen && sentenceFun.IsMatch(Typing.Text.Substring(Cursor, 5))) {
+                if (Cursor + 5 < ExprLen && functionHeader.IsMatch(Typing.Text.Substring(Cursor, 5))) {
                     move = 5;
                 }
                 else {
@@ -626,12 +626,12 @@ namespace Limit {
         private void KeyboardAction_Clicked(Object sender, EventArgs e) {
             Button button = sender as Button;
             ButtonCalc parent = GetParentFromButton(button);
-            String prepend = parent.ExprContent;
+            String content = parent.ExprContent;
 
             // Only navigation keys reach this handler, and their contents are "FX0" and "FX1";
             // another value would make Parse or the list index throw.
-            if (prepend.Contains("FX")) {
-                int x = Int32.Parse(prepend.Replace("FX", ""));
+            if (content.Contains("FX")) {
+                int x = Int32.Parse(content.Replace("FX", ""));
 
                 if (FxKB.Children.Count > 0) {
                     FxKB.Children.RemoveAt(0);
@@ -821,39 +821,39 @@ namespace Limit {
         /// Returns null if no list holds it, which the click handlers do not check.
         /// </summary>
         ButtonCalc GetParentFromButton(Button btn) {
-            foreach (ButtonCalc expr in Numbers) {
-                if (btn.Equals(expr.Button)) {
-                    return expr;
+            foreach (ButtonCalc key in Numbers) {
+                if (btn.Equals(key.Button)) {
+                    return key;
                 }
             }
 
-            foreach (ButtonCalc expr in Operators) {
-                if (btn.Equals(expr.Button)) {
-                    return expr;
+            foreach (ButtonCalc key in Operators) {
+                if (btn.Equals(key.Button)) {
+                    return key;
                 }
             }
 
-            foreach (ButtonCalc expr in Functions) {
-                if (btn.Equals(expr.Button)) {
-                    return expr;
+            foreach (ButtonCalc key in Functions) {
+                if (btn.Equals(key.Button)) {
+                    return key;
                 }
             }
 
-            foreach (ButtonCalc expr in Cursors) {
-                if (btn.Equals(expr.Button)) {
-                    return expr;
+            foreach (ButtonCalc key in Cursors) {
+                if (btn.Equals(key.Button)) {
+                    return key;
                 }
             }
 
-            foreach (ButtonCalc expr in Navig) {
-                if (btn.Equals(expr.Button)) {
-                    return expr;
+            foreach (ButtonCalc key in Navig) {
+                if (btn.Equals(key.Button)) {
+                    return key;
                 }
             }
 
-            foreach (ButtonCalc expr in Alphabet) {
-                if (btn.Equals(expr.Button)) {
-                    return expr;
+            foreach (ButtonCalc key in Alphabet) {
+                if (btn.Equals(key.Button)) {
+                    return key;
                 }
             }
 
